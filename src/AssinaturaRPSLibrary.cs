@@ -48,7 +48,7 @@ namespace AssinaturaRPSLibrary
                     RSACryptoServiceProvider certKey = new RSACryptoServiceProvider();
                     certKey = c.PrivateKey as RSACryptoServiceProvider;
                     // SignHash needs a hash already computed with the named algorithm.
-                    Dados = certKey.SignHash(H, "SHA1");
+                    Dados = certKey.SignHash(H, CryptoConfig.MapNameToOID("SHA1"));
 
                     retorno = Convert.ToBase64String(Dados);
                 }
