@@ -24,8 +24,8 @@ namespace AssinaturaRPSLibrary
         }
 
         /// <summary>
-        /// Returns an empty string when no certificate in the store has this serial number. If
-        /// several match, the signature from the last one is returned.
+        /// Returns an empty string when no certificate in the store has this serial number and an
+        /// RSA private key. If several match, the signature from the last one is returned.
         /// </summary>
         public String AssinarRPS(String value, String numerocertificado)
         {
@@ -33,27 +33,35 @@ namespace AssinaturaRPSLibrary
 
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadOnly);
-            X509Certificate2Collection cY = store.Certificates;
-            foreach (var c in cY)
+            try
             {
-                // The serial number is compared as an exact, case-sensitive string.
-                if (c.SerialNumber == numerocertificado)
+                X509Certificate2Collection cY = store.Certificates;
+                foreach (var c in cY)
                 {
-                    // ASCII encoding turns any non-ASCII character into '?', so the hash covers
-                    // that replaced text.
-                    ASCIIEncoding enc = new ASCIIEncoding();
-                    byte[] Dados = enc.GetBytes(value);
-                    SHA1CryptoServiceProvider sh = new SHA1CryptoServiceProvider();
-                    byte[] H = sh.ComputeHash(Dados);
-                    RSACryptoServiceProvider certKey = new RSACryptoServiceProvider();
-                    certKey = c.PrivateKey as RSACryptoServiceProvider;
-                    // SignHash needs a hash already computed with the named algorithm.
-                    Dados = certKey.SignHash(H, CryptoConfig.MapNameToOID("SHA1"));
+                    // The serial number is compared as an exact, case-sensitive string.
+                    if (c.SerialNumber == numerocertificado)
+                    {
+                        // ASCII encoding turns any non-ASCII character into '?', so the hash covers
+                        // that replaced text.
+                        ASCIIEncoding enc = new ASCIIEncoding();
+                        byte[] Dados = enc.GetBytes(value);
+                        SHA1CryptoServiceProvider sh = new SHA1CryptoServiceProvider();
+                        byte[] H = sh.ComputeHash(Dados);
+                        RSA certKey = c.GetRSAPrivateKey();
+                        // A certificate without an RSA private key can't sign: it is passed over.
+                        if (certKey == null)
+                            continue;
+                        // SignHash needs a hash already computed with the named algorithm.
+                        Dados = certKey.SignHash(H, HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
 
-                    retorno = Convert.ToBase64String(Dados);
+                        retorno = Convert.ToBase64String(Dados);
+                    }
                 }
             }
-            store.Close();
+            finally
+            {
+                store.Close();
+            }
             return retorno;
         }
     }

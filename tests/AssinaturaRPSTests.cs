@@ -15,6 +15,7 @@ public class AssinaturaRPSTests
     {
         foreach (var action in new[] { "-add", "-importKey" })
             Process.Start(new ProcessStartInfo("certmgr", action + " -c -p test My rps.pfx") { UseShellExecute = false }).WaitForExit();
+        Process.Start(new ProcessStartInfo("certmgr", "-add -c My nokey.cer") { UseShellExecute = false }).WaitForExit();
         return new X509Certificate2("rps.pfx", "test");
     }
 
@@ -31,10 +32,11 @@ public class AssinaturaRPSTests
     }
 
     [Fact]
-    public void SignsTheAsciiFormAndMatchesTheSerialExactly()
+    public void SignsTheAsciiFormAndMatchesTheSerialExactlyOfACertificateWithAKey()
     {
         var assinatura = new AssinaturaRPS();
         Assert.True(Verifies("a??o", assinatura.AssinarRPS("ação", Cert.SerialNumber)));
         Assert.Equal("", assinatura.AssinarRPS("ação", Cert.SerialNumber.ToLower()));
+        Assert.Equal("", assinatura.AssinarRPS("ação", new X509Certificate2("nokey.cer").SerialNumber));
     }
 }
