@@ -24,8 +24,9 @@ namespace AssinaturaRPSLibrary
         }
 
         /// <summary>
-        /// Returns an empty string when no certificate in the store has this serial number and an
-        /// RSA private key. If several match, the signature from the last one is returned.
+        /// Returns an empty string when no certificate in the store has this serial number. If
+        /// several match, the signature from the last one is returned.
+        /// A certificate without an RSA private key is passed over.
         /// </summary>
         public String AssinarRPS(String value, String numerocertificado)
         {
@@ -48,7 +49,6 @@ namespace AssinaturaRPSLibrary
                         SHA1CryptoServiceProvider sh = new SHA1CryptoServiceProvider();
                         byte[] H = sh.ComputeHash(Dados);
                         RSA certKey = c.GetRSAPrivateKey();
-                        // A certificate without an RSA private key can't sign: it is passed over.
                         if (certKey == null)
                             continue;
                         // SignHash needs a hash already computed with the named algorithm.
