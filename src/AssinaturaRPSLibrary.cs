@@ -36,8 +36,7 @@ namespace AssinaturaRPSLibrary
             store.Open(OpenFlags.ReadOnly);
             try
             {
-                X509Certificate2Collection cY = store.Certificates;
-                foreach (var c in cY)
+                foreach (var c in store.Certificates)
                 {
                     // The serial number is compared as an exact, case-sensitive string.
                     if (c.SerialNumber == numerocertificado)
